@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MissileLaunch : MonoBehaviour
+{
+    public List<MissileSystem> missiles;
+    /// <summary>
+    /// Next missile to fire; each F release fires one in list order, and after the last it does
+    /// nothing.
+    /// </summary>
+    private int i = 0;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (Input.GetKeyUp(KeyCode.F) && i < missiles.Count)
+        {
+            missiles[i].fired = true;
+            i++;
+        }
+    }
+}
