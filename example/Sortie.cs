@@ -137,13 +137,13 @@ public class Sortie
     public string Screen()
     {
         Transform p = player.transform;
-        string screen = $"{flight.hud.text?.TrimEnd()}\nAircraft {p.position}, heading {p.eulerAngles.y:F1}, afterburner "
+        string screen = $"{flight.hud.text?.TrimEnd()}\nAircraft {p.position}, heading {p.eulerAngles.y:F1}, afterburner _Gradient "
             + $"{flight.afterburnerMat.material.GetFloat("_Gradient"):F2}\nChase camera {chaseCam.transform.position}\n"
             + $"Radar face {radarFace.transform.eulerAngles.z:F1}, radar camera {radarCam.transform.position}";
         for (int i = 0; i < enemies.Length && targeting.newCrosshair != null; i++)
         {
             GameObject e = enemies[i], c = targeting.newCrosshair[i];
-            screen += $"\n{e.name}: " + (!c.activeSelf ? "hidden" : c.GetComponent<Image>().color == targeting.lockColor ? "lock colour" : "active colour")
+            screen += $"\n{e.name}: crosshair " + (!c.activeSelf ? "hidden" : c.GetComponent<Image>().color == targeting.lockColor ? "lock colour" : "active colour")
                 + (ReferenceEquals(targeting.lockedEnemy, e) ? ", locked" : "") + (e == null ? ", destroyed" : "");
         }
         foreach (MissileSystem m in missiles)

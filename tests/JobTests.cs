@@ -71,11 +71,13 @@ public class JobTests
         Assert.Equal(t.lockColor, t.newCrosshair[0].GetComponent<Image>().color);
         Assert.Equal(t.activeColor, t.newCrosshair[1].GetComponent<Image>().color);
         Assert.Equal(new[] { true, true, false }, Array.ConvertAll(t.newCrosshair, c => c.activeSelf));
-        // The lock stays after the enemy leaves the aim.
+        // The lock stays after the enemy leaves the aim; a crosshair hides once its enemy is out of view.
         s.enemies[0].transform.position += new Vector3(0, 100, 0);
+        s.enemies[1].transform.position += new Vector3(0, 0, -3000);
         s.Play("0");
         Assert.Equal(t.activeColor, t.newCrosshair[0].GetComponent<Image>().color);
         Assert.Same(s.enemies[0], t.lockedEnemy);
+        Assert.False(t.newCrosshair[1].activeSelf);
     }
 
     [Fact]
