@@ -103,9 +103,7 @@ public class Sortie
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 2 && words[0] == "click")
         {
-            Action button = words[1] == "ShowPanel" ? menu.ShowPanel : words[1] == "HidePanel" ? menu.HidePanel
-                : words[1] == "ExitGame" ? menu.ExitGame : throw new FormatException("no button " + words[1]);
-            button();
+            (typeof(Menu).GetMethod(words[1]) ?? throw new FormatException("no button " + words[1])).Invoke(menu, null);
             return;
         }
         int frames = int.Parse(words[0]);

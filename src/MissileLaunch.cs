@@ -5,8 +5,8 @@ public class MissileLaunch : MonoBehaviour
 {
     public List<MissileSystem> missiles;
     /// <summary>
-    /// Next missile to fire; each F release fires one in list order, and after the last it does
-    /// nothing.
+    /// Next missile to fire; each F release with an enemy locked fires one in list order, and after
+    /// the last it does nothing.
     /// </summary>
     private int i = 0;
 
@@ -18,7 +18,7 @@ public class MissileLaunch : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyUp(KeyCode.F) && i < missiles.Count)
+        if (Input.GetKeyUp(KeyCode.F) && i < missiles.Count && missiles[i].targetedEnemy.lockedEnemy != null)
         {
             missiles[i].fired = true;
             i++;

@@ -56,6 +56,12 @@ public class TargetingSystem : MonoBehaviour
     {
         for (int i = 0; i < size; i++)
         {
+            if (enemy[i] == null)
+            {
+                newCrosshair[i].SetActive(false);
+                continue;
+            }
+
             screenPos[i] = cam.WorldToScreenPoint(enemy[i].transform.position);
             newCrosshair[i].transform.position = screenPos[i];
 

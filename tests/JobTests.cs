@@ -4,8 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Each test plays the scene that example/ builds; the stand-in's player loop is static, so the
-// tests share one class and run in turn.
+// The stand-in's player loop is static, so the tests share one class and run in turn.
 public class JobTests
 {
     static float Heading(Sortie s) => s.player.transform.eulerAngles.y;
@@ -57,7 +56,7 @@ public class JobTests
         Transform cam = s.radarCam.transform;
         Vector3 gap = cam.position - s.player.transform.position, top = cam.up;
         Assert.True(gap.y > 50 && gap.x * gap.x + gap.z * gap.z < 900 && cam.forward.y < -0.999);
-        // The top of its picture points along the heading, as it was before this step's turn.
+        // Its picture's top points along the heading before this step's turn.
         Assert.Equal(Heading(s), MathF.Atan2(top.x, top.z) * 180 / MathF.PI, 1.0);
     }
 
@@ -87,6 +86,11 @@ public class JobTests
         var errors = new StringWriter();
         Console.SetError(errors);
         s.player.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        // No lock: F fires nothing.
+        s.enemies[0].transform.position += new Vector3(0, 100, 0);
+        s.Play("1 F");
+        Assert.False(s.missiles[0].fired);
+        s.enemies[0].transform.position -= new Vector3(0, 100, 0);
         s.Play("1 F");
         Assert.True(s.missiles[0].fired && !s.missiles[1].fired);
         Assert.Equal(100, s.missiles[0].speed);
@@ -100,6 +104,8 @@ public class JobTests
     public void MissileTurnsToTheLockedEnemyAndHits()
     {
         var s = Sortie.Build();
+        var errors = new StringWriter();
+        Console.SetError(errors);
         s.Play("30 Q");
         s.Play("1 F");
         s.Play("50");
@@ -108,7 +114,8 @@ public class JobTests
         Assert.InRange(m.GetComponent<Rigidbody>().velocity.magnitude, 390, 400);
         Assert.Equal(unfired.aircraftHardpoint.transform.position, unfired.transform.position);
         s.Play("150");
-        Assert.True(m == null && s.enemies[0] == null && s.enemies[1] != null);
+        Assert.True(m == null && s.enemies[0] == null && !s.targeting.newCrosshair[0].activeSelf && s.enemies[1] != null);
+        Assert.Equal("", errors.ToString());
     }
 
     [Fact]
@@ -117,7 +124,7 @@ public class JobTests
         var s = Sortie.Build();
         s.Play("1 F");
         MissileSystem m = s.missiles[0];
-        m.enemy = new GameObject("Decoy without a collider").transform;
+        m.enemy = new GameObject("Decoy").transform;
         m.enemy.position = s.player.transform.position + new Vector3(0, 0, 300);
         s.Play("100");
         Assert.True(Vector3.Distance(m.transform.position, m.enemy.position) < 5 && m.explosion.isPlaying && m != null);

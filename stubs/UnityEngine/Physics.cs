@@ -63,7 +63,6 @@ public struct RaycastHit
 
 public static class Physics
 {
-    public static Vector3 gravity = new(0, -9.81f, 0);
     internal static HashSet<(BoxCollider, BoxCollider)> touching = new();
 
     // The nearest box the ray enters.
@@ -94,7 +93,7 @@ public static class Physics
         float dt = Time.fixedDeltaTime;
         foreach (Rigidbody b in Engine.Active<Rigidbody>())
         {
-            b.velocity += (b.force / b.mass + (b.useGravity ? gravity : Vector3.zero)) * dt;
+            b.velocity += (b.force / b.mass + (b.useGravity ? new Vector3(0, -9.81f, 0) : Vector3.zero)) * dt;
             b.velocity *= Mathf.Max(0, 1 - b.drag * dt);
             b.angularVelocity += b.torque / b.mass * dt;
             b.angularVelocity *= Mathf.Max(0, 1 - b.angularDrag * dt);

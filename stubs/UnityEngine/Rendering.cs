@@ -1,5 +1,4 @@
 // Stand-in for the engine's camera, renderer, effects and UI, not the engine: nothing is drawn.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,15 +6,14 @@ namespace UnityEngine;
 
 public class Camera : Component
 {
-    public float fieldOfView = 60;
-    public int pixelWidth = 1920, pixelHeight = 1080;
+    // 1920 by 1080 pixels with a view 60° tall: half the height over tan 30°.
+    internal const float width = 1920, height = 1080, focal = 540 / 0.57735f;
 
     // Pixels from the bottom-left corner; z is the depth along the camera's forward.
     public Vector3 WorldToScreenPoint(Vector3 p)
     {
         Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-        float focal = pixelHeight / 2 / MathF.Tan(fieldOfView / 2 * MathF.PI / 180);
-        return new(pixelWidth / 2 + local.x * focal / local.z, pixelHeight / 2 + local.y * focal / local.z, local.z);
+        return new(width / 2 + local.x * focal / local.z, height / 2 + local.y * focal / local.z, local.z);
     }
 }
 
@@ -23,8 +21,8 @@ public class Renderer : Component
 {
     public Material material = new Material();
     // In front of any camera of the scene and inside its screen.
-    public bool isVisible => this != null && gameObject.activeSelf && Engine.Active<Camera>().Select(c => (c, s: c.WorldToScreenPoint(transform.position)))
-        .Any(v => v.s.z > 0 && v.s.x >= 0 && v.s.x <= v.c.pixelWidth && v.s.y >= 0 && v.s.y <= v.c.pixelHeight);
+    public bool isVisible => this != null && gameObject.activeSelf && Engine.Active<Camera>().Select(c => c.WorldToScreenPoint(transform.position))
+        .Any(s => s.z > 0 && s.x >= 0 && s.x <= Camera.width && s.y >= 0 && s.y <= Camera.height);
 }
 
 public class Material

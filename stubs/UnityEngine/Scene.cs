@@ -48,7 +48,7 @@ public class GameObject : Object
     }
 
     public GameObject gameObject => this;
-    public bool activeSelf { get; private set; } = true;
+    public bool activeSelf = true;
     public void SetActive(bool value) => activeSelf = value;
 
     public T AddComponent<T>() where T : Component, new()
@@ -140,6 +140,7 @@ public static class Engine
         foreach (GameObject o in doomed)
         {
             o.gone = true;
+            o.transform = null;
             objects.Remove(o);
         }
         doomed.Clear();
