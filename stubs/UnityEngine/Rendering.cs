@@ -7,7 +7,7 @@ namespace UnityEngine;
 public class Camera : Component
 {
     // 1920 by 1080 pixels with a view 60° tall: half the height over tan 30°.
-    internal const float width = 1920, height = 1080, focal = 540 / 0.57735f;
+    internal const float width = 1920, height = 1080, focal = height / 2 / 0.57735f;
 
     // Pixels from the bottom-left corner; z is the depth along the camera's forward.
     public Vector3 WorldToScreenPoint(Vector3 p)
