@@ -58,7 +58,7 @@ public class FlightSystem : MonoBehaviour
 
     private void FixedUpdate()
     {
-        AricraftFuel();
+        AircraftFuel();
         AircraftEnginePower();
         AircraftForwardSpeed();
         AircraftAOA();
@@ -129,7 +129,7 @@ public class FlightSystem : MonoBehaviour
 
     }
 
-    private void AricraftFuel()
+    private void AircraftFuel()
     {
         if (throttle > throttleAfterBurner)
         {
