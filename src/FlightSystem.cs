@@ -156,7 +156,7 @@ public class FlightSystem : MonoBehaviour
     private void AircraftEnginePower()
     {
         // No thrust with empty tanks or above the service ceiling.
-        engineThrust = (fuel != 0f && altitude <= serviceCeiling) ? engineThrust = thrust : engineThrust = 0f;
+        engineThrust = (fuel != 0f && altitude <= serviceCeiling) ? thrust : 0f;
 
         // Example: throttle 50 with thrust 1000 gives 500.
         enginePower = throttle / 100 * engineThrust;
