@@ -76,7 +76,7 @@ public class TargetingSystem : MonoBehaviour
                 {
                     newCrosshair[i].GetComponent<UnityEngine.UI.Image>().color = lockColor;
                     // The lock persists after the enemy leaves the aim until another is locked.
-                    lockedEnemy = enemy[i].gameObject;
+                    lockedEnemy = enemy[i];
                 }
                 else
                 {

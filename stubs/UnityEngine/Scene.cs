@@ -47,7 +47,6 @@ public class GameObject : Object
         Engine.objects.Add(this);
     }
 
-    public GameObject gameObject => this;
     public bool activeSelf = true;
     public void SetActive(bool value) => activeSelf = value;
 
