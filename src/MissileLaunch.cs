@@ -8,7 +8,7 @@ public class MissileLaunch : MonoBehaviour
     /// Next missile to fire; each F release with an enemy locked fires one in list order, and after
     /// the last it does nothing.
     /// </summary>
-    private int i = 0;
+    private int next = 0;
 
     // Start is called before the first frame update
     void Start()
@@ -18,10 +18,10 @@ public class MissileLaunch : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyUp(KeyCode.F) && i < missiles.Count && missiles[i].targetedEnemy.lockedEnemy != null)
+        if (Input.GetKeyUp(KeyCode.F) && next < missiles.Count && missiles[next].targetedEnemy.lockedEnemy != null)
         {
-            missiles[i].fired = true;
-            i++;
+            missiles[next].fired = true;
+            next++;
         }
     }
 }
